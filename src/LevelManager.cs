@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LevelManager : MonoBehaviour {
+
+	public static LevelManager Instance;
+	public int currentLevel;
+
+	void Awake () {
+		Instance = this;
+	}
+}
