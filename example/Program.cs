@@ -53,7 +53,7 @@ static class Program
 	/// <summary>
 	/// The object at a path from a scene root, such as CanvasGlobal/PopupLeaderboard/Image.
 	/// </summary>
-	static Transform Find (string path)
+	internal static Transform Find (string path)
 	{
 		string[] parts = path.Split ('/', 2);
 		GameObject root = GameObject.roots.Find (r => r.name == parts [0]);
@@ -73,6 +73,7 @@ static class Program
 				Image image => " [" + image.sprite?.name + "]",
 				Toggle toggle => toggle.isOn ? " (on)" : " (off)",
 				Button button when !button.enabled => " (disabled)",
+				InitScript init => " lives " + init.lives,
 				_ => ""
 			};
 		}
