@@ -413,6 +413,7 @@ public class ListAskFriendForLife : MonoBehaviour
 	
 	private void setToggleToDefault() {
 		toggleSelectAll.gameObject.GetComponent<Toggle> ().isOn = true;
+		tglStateSlctAll = ToggleState.Checked;
 		toggleDeselectAll.gameObject.GetComponent<Toggle> ().isOn = false;
 
 		transform.Find ("Image/SearchGroup/InputField/Text").gameObject.GetComponent<Text> ().text = string.Empty;
@@ -455,6 +456,7 @@ public class ListAskFriendForLife : MonoBehaviour
 				item.tglBtn.isOn = false;
 				item.tglBtnFake.isOn = false;
 			}
+			ChangeToggleState (ToggleState.Unchecked);
 		}
 		
 	}
