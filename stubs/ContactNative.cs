@@ -39,13 +39,21 @@ namespace Assets.Plugins.ContactNative
 	public static class ContactNative
 	{
 		internal static ServerData data;
-		static string folder;
+		static string file, folder;
 
 		internal static void Load (string path)
 		{
-			folder = Path.GetDirectoryName (Path.GetFullPath (path));
+			file = Path.GetFullPath (path);
+			folder = Path.GetDirectoryName (file);
 			data = JsonSerializer.Deserialize<ServerData> (File.ReadAllText (path), new JsonSerializerOptions { IncludeFields = true });
 		}
+
+		/// <summary>
+		/// The device's connection: the data file's "online", read at each call, so that it can change while
+		/// the game runs.
+		/// </summary>
+		static bool Online () =>
+			!(JsonDocument.Parse (File.ReadAllText (file)).RootElement.TryGetProperty ("online", out JsonElement online) && online.ValueKind == JsonValueKind.False);
 
 		internal static Player Find (string id) => data.players.Find (player => player.id == id);
 
@@ -61,10 +69,11 @@ namespace Assets.Plugins.ContactNative
 		/// </summary>
 		static Player SignIn (string call, string idUser, Func<MonoBehaviour> receiver)
 		{
-			Player player = data.online ? Find (string.IsNullOrEmpty (idUser) ? data.signedIn : idUser) : null;
-			Console.WriteLine ("plugin: " + call + " for '" + idUser + "': " + (player != null ? player.id : data.online ? "sign-in failed" : "offline"));
+			bool online = Online ();
+			Player player = online ? Find (string.IsNullOrEmpty (idUser) ? data.signedIn : idUser) : null;
+			Console.WriteLine ("plugin: " + call + " for '" + idUser + "': " + (player != null ? player.id : online ? "sign-in failed" : "offline"));
 			if (player == null) {
-				Reply (receiver, data.online ? "failedToConnectFB" : "setNoInternetConnection", null);
+				Reply (receiver, online ? "failedToConnectFB" : "setNoInternetConnection", null);
 			}
 			return player;
 		}

@@ -93,7 +93,8 @@ public class LeaderboardTests
 		Assert.False (World.Shown (Friends + "/loadingAnimation"));
 		Assert.Empty (Rows (Friends));
 
-		World.Start (FourFriends ()).online = false;
+		World.Start (FourFriends ());
+		World.Online (false);
 		World.Run ("open " + Popup, "tap " + Friends + "/remindConnectFb");
 		Assert.True (World.Shown (Friends + "/noInternetConnection"));
 		Assert.False (World.Shown (Friends + "/remindConnectFb"));
@@ -126,12 +127,12 @@ public class LeaderboardTests
 	[Fact]
 	public void ReloadCheckRequestsAVisibleTabThatHasNotLoaded ()
 	{
-		ServerData data = World.Start (FourFriends (), "me");
-		data.online = false;
+		World.Start (FourFriends (), "me");
+		World.Online (false);
 		World.Run ("open " + Popup);
 		Assert.True (World.Shown (Friends + "/noInternetConnection"));
 
-		data.online = true;
+		World.Online (true);
 		World.Run ("send " + Popup + " checkTabToReloadData");
 		Assert.Equal (FourFriendsRows, Rows (Friends));
 		World.Run ("send " + Popup + " checkTabToReloadData");

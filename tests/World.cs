@@ -15,6 +15,7 @@ using Xunit;
 static class World
 {
 	internal static StringWriter console;
+	static string file;
 
 	internal static Player Player (string id, string name, int score = 0, int star = 0, params string[] friends) => new Player {
 		id = id, name = name, avatar = id + ".png", friends = friends.ToList (),
@@ -31,13 +32,19 @@ static class World
 		foreach (Player player in data.players.Where (p => !string.IsNullOrEmpty (p.avatar))) {
 			File.WriteAllBytes (Path.Combine (folder, player.avatar), new byte[8]);
 		}
-		File.WriteAllText (Path.Combine (folder, "data.json"), JsonSerializer.Serialize (data, new JsonSerializerOptions { IncludeFields = true }));
+		file = Path.Combine (folder, "data.json");
+		File.WriteAllText (file, JsonSerializer.Serialize (data, new JsonSerializerOptions { IncludeFields = true }));
 		Console.SetOut (console = new StringWriter ());
-		Scene.Build (Path.Combine (folder, "data.json"));
+		Scene.Build (file);
 		PlayerLoop.Frame ();
 		InitScript.Instance.meInfo.idUser = idUser;
 		return ContactNative.data;
 	}
+
+	/// <summary>
+	/// Takes the device on or off line, in the data file that the plugin reads.
+	/// </summary>
+	internal static void Online (bool online) => File.WriteAllText (file, "{\"online\": " + (online ? "true" : "false") + "}");
 
 	internal static string Run (params string[] lines)
 	{
