@@ -41,30 +41,31 @@ public class LeaderboardTests
 			button => Assert.True (World.Object (Popup + "/Image/" + button).GetComponent<Button> ().enabled));
 	}
 
-	[Fact]
-	public void APlayerBeyondTenComesLastAfterADottedRowWithTheirOwnPicture ()
+	[Theory]
+	[InlineData ("ButtonFBFriend", Friends)]
+	[InlineData ("ButtonGloblePlayersActive", Global)]
+	public void APlayerBeyondTenComesLastAfterADottedRowAndRanksOver99ShowADotAndNoCircle (string tab, string view)
 	{
-		string[] ids = Enumerable.Range (1, 12).Select (i => "f" + i).ToArray ();
-		var data = new ServerData { players = { World.Player ("me", "Me", 5, 0, ids) } };
-		data.players.AddRange (ids.Select ((id, i) => World.Player (id, id.ToUpper (), 100 + i, 1)));
+		string[] ids = Enumerable.Range (1, 100).Select (i => "p" + i).ToArray ();
+		var data = new ServerData { players = { World.Player ("me", "Me", 0, 0, ids) } };
+		data.players.AddRange (ids.Select ((id, i) => World.Player (id, id.ToUpper (), 999 - i, 2)));
 		World.Start (data, "me");
-		World.Run ("open " + Popup);
-		string[] rows = Rows (Friends);
-		Assert.Equal (13, rows.Length);
-		Assert.Equal (new[] { "(You) Me 13 5 0 33 me", "(No.1) F12 1 111 1 22 f12", "F11 2 110 1 44 f11" }, rows.Take (3));
-		Assert.Equal (new[] { "F3 10 102 1 11 f3", ".................................", "Me 13 5 0 11 me" }, rows.Skip (10));
+		World.Run ("open " + Popup, "tap " + Popup + "/Image/" + tab);
+		string[] rows = Rows (view);
+		Assert.Equal (new[] { "(You) Me 101.! 0 0 33 me", "(No.1) P1 1 999 2 22 p1", "P2 2 998 2 44 p2" }, rows.Take (3));
+		Assert.Equal (new[] { "P10 10 990 2 11 p10", ".................................", "Me 101.! 0 0 11 me" }, rows.Skip (10));
 	}
 
-	[Fact]
-	public void GlobalRanksOver99ShowADotAndNoCircle ()
+	[Theory]
+	[InlineData ("ButtonFBFriend", Friends, "getFriendFBHighScores")]
+	[InlineData ("ButtonGloblePlayersActive", Global, "getGlobalPlayerHighScores")]
+	public void OnlyTheFirstResultBuildsTheRows (string tab, string view, string request)
 	{
-		var data = new ServerData { players = { World.Player ("me", "Me", 0, 0) } };
-		data.players.AddRange (Enumerable.Range (1, 100).Select (i => World.Player ("p" + i, "P" + i, 1000 - i, 2)));
-		World.Start (data, "me");
-		World.Run ("open " + Popup, "tap " + Popup + "/Image/ButtonGloblePlayersActive");
-		string[] rows = Rows (Global);
-		Assert.Equal ("(You) Me 101.! 0 0 33 me", rows [0]);
-		Assert.Equal (new[] { "P10 10 990 2 11 p10", ".................................", "Me 101.! 0 0 11 me" }, rows.Skip (10));
+		World.Start (FourFriends (), "me");
+		World.Run ("open " + Popup, "tap " + Popup + "/Image/" + tab);
+		string[] rows = Rows (view);
+		World.Run ("send " + view + " " + request);
+		Assert.Equal (rows, Rows (view));
 	}
 
 	[Fact]
@@ -137,16 +138,6 @@ public class LeaderboardTests
 		Assert.Equal (FourFriendsRows, Rows (Friends));
 		World.Run ("send " + Popup + " checkTabToReloadData");
 		Assert.Equal (2, World.Calls ("getFriendFBHighScoreUnity"));
-	}
-
-	[Fact]
-	public void OnlyTheFirstResultBuildsTheRows ()
-	{
-		World.Start (FourFriends (), "me");
-		World.Run ("open " + Popup);
-		FBFriendsLeaderboard.Instance.getFriendFBHighScores ();
-		World.Run ("show " + Popup);
-		Assert.Equal (FourFriendsRows, Rows (Friends));
 	}
 
 	[Fact]
