@@ -13,7 +13,6 @@ namespace Assets.Plugins.ContactNative
 	public class ServerData
 	{
 		public string signedIn = "";
-		public bool online = true;
 		public int pageSize = 5;
 		public List<Player> players = new List<Player> ();
 		public List<Message> gifts = new List<Message> (), requests = new List<Message> (), invites = new List<Message> ();
