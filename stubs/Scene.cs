@@ -49,9 +49,10 @@ internal static class Scene
 			foreach (Message message in list.Where (m => m.to == ContactNative.data.signedIn)) {
 				GameObject row = Add (messages, kind + message.from);
 				var item = Wire (row.AddComponent<ItemMessageFB> ());
+				Player friend = ContactNative.Find (message.from);
 				item.idUser = message.from;
-				item.picUrl = ContactNative.AvatarUrl (ContactNative.Find (message.from));
-				item.descMessageText.text = ContactNative.Find (message.from).name + (action == "AcceptLife" ? " sent you a life" : " asks you for a life");
+				item.picUrl = ContactNative.AvatarUrl (friend);
+				item.descMessageText.text = friend.name + (action == "AcceptLife" ? " sent you a life" : " asks you for a life");
 				Bind<Button> (Add (row.transform, action), item, "sendAction", action);
 			}
 		}
