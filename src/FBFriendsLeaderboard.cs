@@ -232,7 +232,7 @@ public class FBFriendsLeaderboard : MonoBehaviour {
 	/// </summary>
 	IEnumerator loadFBUserPicRoutine (string url, LoadPictureCallback callback, int index)
 	{
-		WWW www = new WWW (url);
+		using WWW www = new WWW (url);
 		yield return www;
 		if (string.IsNullOrEmpty (www.error)) {
 			callback (www.texture, index);

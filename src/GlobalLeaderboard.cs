@@ -74,7 +74,7 @@ public class GlobalLeaderboard : MonoBehaviour {
 		if (listItemFBUser.Count > 0) {
 			return;
 		}
-		if (jsonStr != null) {
+		if (jsonStr != null && Json.Deserialize(jsonStr) is Dictionary<string, object>) {
 			isLoadedData = true;
 
 			remindConnectFb.gameObject.SetActive (false);
@@ -86,8 +86,8 @@ public class GlobalLeaderboard : MonoBehaviour {
 				this.gameObject.transform.parent.transform.parent.transform.Find ("Close").gameObject.SetActive (true);
 			}
 
-			// jsonStr must parse to an object holding my_score and friends, each with the keys
-			// read below, or this throws.
+			// The object must hold my_score and friends, each with the keys read below, or this
+			// throws.
 			Dictionary<string, object> dict = Json.Deserialize(jsonStr) as Dictionary<string, object>;
 
 			// my score
@@ -229,7 +229,7 @@ public class GlobalLeaderboard : MonoBehaviour {
 	/// </summary>
 	IEnumerator loadFBUserPicRoutine (string url, LoadPictureCallback callback, int index)
 	{
-		WWW www = new WWW (url);
+		using WWW www = new WWW (url);
 		yield return www;
 		if (string.IsNullOrEmpty (www.error)) {
 			callback (www.texture, index);

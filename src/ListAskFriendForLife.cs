@@ -104,6 +104,7 @@ public class ListAskFriendForLife : MonoBehaviour
 	public void displayFacebookUser (string jsonStr)
 	{
 		listItemFBUser.Clear();
+		StopAllCoroutines ();
 		listNameLower.Clear ();
 		dictItemInviteFB.Clear ();
 		foreach (Transform child in this.listItemFBUserContainer.transform) {
@@ -229,7 +230,7 @@ public class ListAskFriendForLife : MonoBehaviour
 	
 	IEnumerator loadFBUserPicRoutine (string url, LoadPictureCallback callback, int index)
 	{
-		WWW www = new WWW (url);
+		using WWW www = new WWW (url);
 
 		yield return www;
 		
@@ -350,10 +351,10 @@ public class ListAskFriendForLife : MonoBehaviour
 	public void doSearch() {
 		string searchText = transform.Find ("Image/SearchGroup/InputField/Text").gameObject.GetComponent<Text> ().text;
 
-		// The items found through the dictionary are the ones created when the page loaded;
-		// clearing the list and destroying the children leaves those references on destroyed
-		// objects.
+		// The dictionary holds the last item built for each name, so a new item takes its tick;
+		// the names that the search leaves out keep theirs on destroyed objects.
 		listItemFBUser.Clear();
+		StopAllCoroutines ();
 		foreach (Transform child in this.listItemFBUserContainer.transform) {
 			Destroy (child.gameObject);
 		}
@@ -368,7 +369,9 @@ public class ListAskFriendForLife : MonoBehaviour
 			bool is_success = dictItemInviteFB.TryGetValue (name, out listItemInviteFB);
 			
 			if (is_success == true && listItemInviteFB.txtName.text != null && listItemInviteFB.txtName.text != string.Empty) {
-				createListItemFBUser(listItemInviteFB.fId, listItemInviteFB.txtName.text, listItemInviteFB.picUrl);
+				ListItemInviteFB item = createListItemFBUser(listItemInviteFB.fId, listItemInviteFB.txtName.text, listItemInviteFB.picUrl);
+				item.tglBtn.isOn = item.tglBtnFake.isOn = listItemInviteFB.tglBtn.isOn;
+				dictItemInviteFB [name] = item;
 				// Using i as the index lines up with listItemFBUser only when every match is
 				// added, because skipped names would leave a gap.
 				StartCoroutine(loadFBUserPicRoutine(listItemInviteFB.picUrl,

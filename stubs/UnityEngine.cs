@@ -296,6 +296,8 @@ namespace UnityEngine
 				PlayerLoop.routines.Add (new PlayerLoop.Routine { owner = this, steps = routine, due = PlayerLoop.Due (routine.Current) });
 			}
 		}
+
+		public void StopAllCoroutines () => PlayerLoop.routines.RemoveAll (routine => routine.owner == this);
 	}
 
 	/// <summary>
@@ -381,7 +383,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static HttpClient http = new HttpClient ();
 		string url, failure;
@@ -412,6 +414,15 @@ namespace UnityEngine
 				Func<int, int> header = at => data.Length >= at + 4 ? data [at] << 24 | data [at + 1] << 16 | data [at + 2] << 8 | data [at + 3] : 0;
 				return new Texture2D { name = Path.GetFileNameWithoutExtension (url), width = header (16), height = header (20) };
 			}
+		}
+
+		/// <summary>
+		/// Lets go of the downloaded data.
+		/// </summary>
+		public void Dispose ()
+		{
+			bytes = null;
+			download = null;
 		}
 	}
 
