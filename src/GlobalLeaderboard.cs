@@ -74,7 +74,7 @@ public class GlobalLeaderboard : MonoBehaviour {
 		if (listItemFBUser.Count > 0) {
 			return;
 		}
-		if (jsonStr != null && Json.Deserialize(jsonStr) is Dictionary<string, object>) {
+		if (jsonStr != null && Json.Deserialize(jsonStr) is Dictionary<string, object> dict) {
 			isLoadedData = true;
 
 			remindConnectFb.gameObject.SetActive (false);
@@ -88,8 +88,6 @@ public class GlobalLeaderboard : MonoBehaviour {
 
 			// The object must hold my_score and friends, each with the keys read below, or this
 			// throws.
-			Dictionary<string, object> dict = Json.Deserialize(jsonStr) as Dictionary<string, object>;
-
 			// my score
 			Dictionary<string, object> MyScore = dict ["my_score"] as Dictionary<string, object>; 
 
