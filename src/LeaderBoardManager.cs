@@ -50,8 +50,6 @@ public class LeaderBoardManager : MonoBehaviour {
 
 		// Both tab prefabs are parented under the same "Image/ScrollViewFBUserContainer", so only
 		// one should be active at a time.
-		GameObject _PopupLeaderBroad = gameObject;
-
 		if(leaderboardName == "facebook_user") {
 			if(InitScript.Instance.viewGlobalPlayer != null) {
 				InitScript.Instance.viewGlobalPlayer.SetActive(false);
@@ -59,8 +57,8 @@ public class LeaderBoardManager : MonoBehaviour {
 			// A null Instance means the tab's prefab has not been created since the popup was
 			// enabled; otherwise the existing view is reused.
 			if(FBFriendsLeaderboard.Instance == null) {
-				InitScript.Instance.viewFacebookUser = Instantiate(Resources.Load("Prefabs/ScrollViewFBUser"), _PopupLeaderBroad.transform.position, _PopupLeaderBroad.transform.rotation) as GameObject;
-				InitScript.Instance.viewFacebookUser.transform.SetParent (_PopupLeaderBroad.transform.Find("Image").transform.Find ("ScrollViewFBUserContainer"), false);
+				InitScript.Instance.viewFacebookUser = Instantiate(Resources.Load("Prefabs/ScrollViewFBUser"), transform.position, transform.rotation) as GameObject;
+				InitScript.Instance.viewFacebookUser.transform.SetParent (transform.Find("Image").transform.Find ("ScrollViewFBUserContainer"), false);
 				// Zero offsets stretch the new scroll view to fill its container.
 				ObraNor.Util.setRectTranform (InitScript.Instance.viewFacebookUser.GetComponent<RectTransform> (), 0f, 0f, 0f, 0f);
 			}
@@ -91,8 +89,8 @@ public class LeaderBoardManager : MonoBehaviour {
 				InitScript.Instance.viewFacebookUser.SetActive(false);
 			}
 			if(GlobalLeaderboard.Instance == null) {
-				InitScript.Instance.viewGlobalPlayer = Instantiate(Resources.Load("Prefabs/ScrollViewGlobalUser"), _PopupLeaderBroad.transform.position, _PopupLeaderBroad.transform.rotation) as GameObject;
-				InitScript.Instance.viewGlobalPlayer.transform.SetParent (_PopupLeaderBroad.transform.Find("Image").transform.Find ("ScrollViewFBUserContainer"), false);
+				InitScript.Instance.viewGlobalPlayer = Instantiate(Resources.Load("Prefabs/ScrollViewGlobalUser"), transform.position, transform.rotation) as GameObject;
+				InitScript.Instance.viewGlobalPlayer.transform.SetParent (transform.Find("Image").transform.Find ("ScrollViewFBUserContainer"), false);
 				ObraNor.Util.setRectTranform (InitScript.Instance.viewGlobalPlayer.GetComponent<RectTransform> (), 0f, 0f, 0f, 0f);
 			} else {
 				if(InitScript.Instance.viewGlobalPlayer != null) {
@@ -115,8 +113,8 @@ public class LeaderBoardManager : MonoBehaviour {
 		} else if (leaderboardName == "invite_user") {
 			// The invite choice opens a separate popup and leaves both tabs as they are.
 			GameObject _CanvasGlobal = GameObject.Find ("CanvasGlobal");
-			GameObject PopupInviteFriendNotEnough = _CanvasGlobal.transform.Find ("PopupInviteFriend").gameObject;
-			PopupInviteFriendNotEnough.SetActive (true);
+			GameObject popupInviteFriend = _CanvasGlobal.transform.Find ("PopupInviteFriend").gameObject;
+			popupInviteFriend.SetActive (true);
 		}
 	}
 
