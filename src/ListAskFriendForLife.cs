@@ -216,16 +216,16 @@ public class ListAskFriendForLife : MonoBehaviour
 	/// </summary>
 	ListItemInviteFB createListItemFBUser (string id, string fName, string url = "")
 	{				
-		ListItemInviteFB listItemFBUser = (ListItemInviteFB)Instantiate (listItemFBUserRef);
-		listItemFBUser.fId = id;
-		listItemFBUser.picUrl = url;
-		listItemFBUser.txtName.text = fName;
+		ListItemInviteFB item = Instantiate (listItemFBUserRef);
+		item.fId = id;
+		item.picUrl = url;
+		item.txtName.text = fName;
 		
-		listItemFBUser.transform.SetParent (this.listItemFBUserContainer.transform, false);
+		item.transform.SetParent (this.listItemFBUserContainer.transform, false);
 		
-		this.listItemFBUser.Add (listItemFBUser);
+		this.listItemFBUser.Add (item);
 		
-		return listItemFBUser;
+		return item;
 	}
 	
 	IEnumerator loadFBUserPicRoutine (string url, LoadPictureCallback callback, int index)
@@ -366,9 +366,8 @@ public class ListAskFriendForLife : MonoBehaviour
 
 
 			ListItemInviteFB listItemInviteFB = null;
-			bool is_success = dictItemInviteFB.TryGetValue (name, out listItemInviteFB);
 			
-			if (is_success == true && listItemInviteFB.txtName.text != null && listItemInviteFB.txtName.text != string.Empty) {
+			if (dictItemInviteFB.TryGetValue (name, out listItemInviteFB) && listItemInviteFB.txtName.text != null && listItemInviteFB.txtName.text != string.Empty) {
 				ListItemInviteFB item = createListItemFBUser(listItemInviteFB.fId, listItemInviteFB.txtName.text, listItemInviteFB.picUrl);
 				item.tglBtn.isOn = item.tglBtnFake.isOn = listItemInviteFB.tglBtn.isOn;
 				dictItemInviteFB [name] = item;

@@ -18,8 +18,7 @@ namespace ObraNor {
 		/// The url of a Graph API picture object ({"data": {"url": ...}}), or null where it has none.
 		/// </summary>
 		public static string DeserializePictureURLObject (Dictionary<string, object> pictureDict) {
-			object data, url;
-			if (pictureDict != null && pictureDict.TryGetValue ("data", out data) && data is Dictionary<string, object> && ((Dictionary<string, object>)data).TryGetValue ("url", out url)) {
+			if (pictureDict != null && pictureDict.TryGetValue ("data", out object data) && data is Dictionary<string, object> dataDict && dataDict.TryGetValue ("url", out object url)) {
 				return url as string;
 			}
 			return null;
